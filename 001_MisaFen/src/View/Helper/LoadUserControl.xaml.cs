@@ -1,0 +1,40 @@
+/*
+ * Shows or collapses the control through the bindable IsWorking flag, with the change callback
+ * doing the switch whenever the value changes.
+ */
+using System.Windows;
+using System.Windows.Controls;
+
+namespace MisaFen.View.Helper {
+    /// <summary>
+    /// Logika pro LoadUserControl.xaml
+    /// </summary>
+    public partial class LoadUserControl : UserControl {
+
+        public LoadUserControl() {
+            InitializeComponent();
+        }
+
+        public bool IsWorking {
+            get { return (bool)GetValue(IsWorkingInputProperty); }
+            set { SetValue(IsWorkingInputProperty, value); }
+        }
+
+
+        /// <summary>
+        /// The registered name "IsWorking" must match the wrapper property for XAML bindings to
+        /// work. The callback runs only on a change, so the control keeps its initial visibility
+        /// until IsWorking first becomes true.
+        /// </summary>
+        public static readonly DependencyProperty IsWorkingInputProperty =
+    DependencyProperty.Register("IsWorking", typeof(bool), typeof(LoadUserControl), new FrameworkPropertyMetadata(new PropertyChangedCallback(IsInputPropertyChanged)));
+
+
+        private static void IsInputPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+            LoadUserControl _this = (LoadUserControl)d;
+            bool newValue = (bool)e.NewValue;
+            // Collapsed, unlike Hidden, also frees the layout space the control used.
+            _this.Visibility = newValue ? Visibility.Visible : Visibility.Collapsed;
+        }
+    }
+}

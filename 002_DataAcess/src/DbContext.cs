@@ -1,0 +1,48 @@
+namespace DataAcess
+{
+    using System.Configuration;
+    using System.Net;
+    using System.Security;
+
+    public static class DbContext
+    {
+        private static IRepository session;
+
+        private static SecureString Path { get; set; }
+
+        public static IRepository Session => GetOrCreateSession();
+
+        /// <summary>
+        /// The session is created on first access, so Init must run before Session is read or this
+        /// throws.
+        /// </summary>
+        private static IRepository GetOrCreateSession()
+        {
+            if (session == null)
+            {
+                if (Path == null)
+                {
+                    throw new System.InvalidOperationException("Cesta k databázi není nastavena.");
+                }
+
+                session = new LiteDbRepository(Path);
+            }
+
+            return session;
+        }
+
+        /// <summary>
+        /// Nastaví připojení k databázi
+        /// </summary>
+        /// <param name="cesta">Cesta k souboru databáze</param>
+        public static void Init(string cesta)
+        {
+            // The whole connection string, file name and password, is kept in a SecureString. The
+            // password is read from the "passDBGlobal" app setting.
+            Path = new NetworkCredential("", $"Filename={cesta}; Password={ConfigurationManager.AppSettings["passDBGlobal"]}").SecurePassword;
+            // Dropping the old session makes the next Session access build a repository with the
+            // new connection string.
+            session = null;
+        }
+    }
+}
