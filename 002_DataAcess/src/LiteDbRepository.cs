@@ -42,7 +42,7 @@ namespace DataAcess
             {
                 // Deletes every document matching the predicate. Zero matches is not an error
                 // here, unlike Delete(item).
-                db.GetCollection<T>().Delete(expression);
+                db.GetCollection<T>().DeleteMany(expression);
             }
         }
 
@@ -70,9 +70,8 @@ namespace DataAcess
         {
             using (var db = new LiteDatabase(new NetworkCredential("", this.path).Password))
             {
-                // The lookup uses the object's Equals, so the result depends on how T defines
-                // equality.
-                return db.GetCollection<T>().Include(path).FindOne(x => x.Equals(co));
+                // The lookup is by the object's id, the key that the models' Equals compares.
+                return db.GetCollection<T>().Include(path).FindById(db.Mapper.ToDocument(co)["_id"]);
             }
         }
 
@@ -86,7 +85,7 @@ namespace DataAcess
             using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
             {
                 // The include is given as a member expression instead of a field-name string.
-                return db.GetCollection<T>().Include(co).FindOne(x => x.Equals(kdo));
+                return db.GetCollection<T>().Include(co).FindById(db.Mapper.ToDocument(kdo)["_id"]);
             }
         }
 
@@ -105,9 +104,9 @@ namespace DataAcess
             {
                 using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
                 {
-                    // LiteDB returns the number of deleted documents. If nothing matched, the call
+                    // The document is deleted by the object's id. If nothing matched, the call
                     // throws instead of returning quietly.
-                    if (db.GetCollection<T>().Delete(x => x.Equals(item)) is 0)
+                    if (!db.GetCollection<T>().Delete(db.Mapper.ToDocument(item)["_id"]))
                     {
                         throw new Exception("Odstranění item se nezdařilo");
                     }
@@ -141,7 +140,7 @@ namespace DataAcess
             // IRepository. The default skip 0 and limit int.MaxValue come from the interface.
             using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
             {
-                return db.GetCollection<T>().Find(expression, skip, limit);
+                return db.GetCollection<T>().Find(expression, skip, limit).ToList();
             }
         }
 
@@ -165,7 +164,7 @@ namespace DataAcess
         {
             using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
             {
-                return db.GetCollection<T>().FindAll();
+                return db.GetCollection<T>().FindAll().ToList();
             }
         }
 
@@ -177,7 +176,7 @@ namespace DataAcess
             using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
             {
                 // Referenced documents named by the expression are loaded into each returned item.
-                return db.GetCollection<T>().Include(includeExpression).FindAll();
+                return db.GetCollection<T>().Include(includeExpression).FindAll().ToList();
             }
         }
 
