@@ -38,7 +38,7 @@ namespace MisaFen.Tests
             var autor = new Autor { Jmeno = "Čapek" };
             db.Add(autor);
             db.Add(new[] { new Kniha { Nazev = "RUR", Rok = 1920, Autor = autor }, new Kniha { Nazev = "Krakatit", Rok = 1924, Autor = autor } });
-            Assert.True(db.CreateIndex<Kniha, int>(k => k.Rok));
+            Assert.True(db.CreateIndex<Kniha>(k => k.Rok));
 
             var rur = db.FindOne<Kniha>(k => k.Nazev == "RUR");
             Assert.Equal(1920, rur.Rok);

@@ -117,9 +117,9 @@ namespace DataAcess
         T LazyLoad<T, K>(Expression<Func<T, K>> co, T kdo) where T : class, new();
 
         /// <summary>
-        /// Vytvoří index spojení informací. <see cref="CreateIndex{T, K}"/>()
+        /// Vytvoří index spojení informací. <see cref="CreateIndex{T}"/>()
         /// </summary>
-        bool CreateIndex<T, K>(Expression<Func<T, K>> co) where T : class, new();
+        bool CreateIndex<T>(Expression<Func<T, object>> co) where T : class, new();
 
         /// <summary>
         /// Vrací počet '<see cref="T"/>' v kolekci

@@ -259,7 +259,7 @@ namespace DataAcess
         /// <summary>
         /// Vytvoří index spojení informací
         /// </summary>
-        public bool CreateIndex<T, K>(Expression<Func<T, K>> co) where T : class, new()
+        public bool CreateIndex<T>(Expression<Func<T, object>> co) where T : class, new()
         {
             using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
             {

@@ -82,15 +82,15 @@ namespace MisaFen.Manager
 		}
 
 		/// <summary>
-		/// An existing entry is overwritten, or removed when the new right is ŽÁDNÁ. A missing
-		/// entry is added with any value, ŽÁDNÁ included. Nothing is saved until UpdateDocument
+		/// An existing entry is overwritten, or removed when the new right is BEZ_OPRÁVNĚNÍ. A missing
+		/// entry is added with any value, BEZ_OPRÁVNĚNÍ included. Nothing is saved until UpdateDocument
 		/// runs.
 		/// </summary>
 		public void PridejAktualizujOpravneni(string osobniIdentifikator, Opravneni opravneni)
 		{
 			if (_zpracovavanyDockument.Permissions.ContainsKey(osobniIdentifikator))
 			{
-				if (opravneni == Opravneni.ŽÁDNÁ)
+				if (opravneni == Opravneni.BEZ_OPRÁVNĚNÍ)
 				{
 					_zpracovavanyDockument.Permissions.Remove(osobniIdentifikator);
 					return;
