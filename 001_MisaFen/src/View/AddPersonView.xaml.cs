@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace MisaFen.View
+{
+    public partial class AddPersonView : UserControl
+    {
+        public AddPersonView()
+        {
+            InitializeComponent();
+        }
+    }
+}
