@@ -1,0 +1,54 @@
+/*
+ * Stand-in for WPF's PresentationFramework, used only by the tests under Mono, which has no WPF.
+ * It holds the types that the tested classes keep in fields or call, with no rendering: an
+ * Application that is only there once created, a PasswordBox that keeps its text, and plain
+ * controls that keep their name.
+ */
+using System.ComponentModel;
+using System.Windows.Threading;
+
+namespace System.Windows
+{
+    public class Application : DispatcherObject
+    {
+        public Application()
+        {
+            Current = this;
+        }
+
+        public static Application Current { get; private set; }
+    }
+
+    public class FrameworkElement : DependencyObject
+    {
+        public string Name { get; set; }
+
+        public object DataContext { get; set; }
+    }
+}
+
+namespace System.Windows.Controls
+{
+    public class ContentControl : FrameworkElement
+    {
+    }
+
+    public class TabItem : ContentControl
+    {
+    }
+
+    public class PasswordBox : FrameworkElement
+    {
+        public string Password { get; set; }
+    }
+}
+
+namespace System.Windows.Data
+{
+    public class CollectionViewSource : DependencyObject
+    {
+        public object Source { get; set; }
+
+        public SortDescriptionCollection SortDescriptions { get; } = new SortDescriptionCollection();
+    }
+}
