@@ -7,11 +7,4 @@ namespace System.Windows
     public interface IInputElement
     {
     }
-
-    public enum Visibility
-    {
-        Visible,
-        Hidden,
-        Collapsed
-    }
 }

@@ -22,8 +22,6 @@ namespace System.Windows
     public class FrameworkElement : DependencyObject
     {
         public string Name { get; set; }
-
-        public object DataContext { get; set; }
     }
 }
 
