@@ -38,8 +38,9 @@ namespace DataAcess
         public static void Init(string cesta)
         {
             // The whole connection string, file name and password, is kept in a SecureString. The
-            // password is read from the "passDBGlobal" app setting.
-            Path = new NetworkCredential("", $"Filename={cesta}; Password={ConfigurationManager.AppSettings["passDBGlobal"]}").SecurePassword;
+            // password is read from the "passDBGlobal" app setting. Shared mode lets the program's
+            // background tasks open the file while another call has it open.
+            Path = new NetworkCredential("", $"Filename={cesta}; Password={ConfigurationManager.AppSettings["passDBGlobal"]}; Connection=shared").SecurePassword;
             // Dropping the old session makes the next Session access build a repository with the
             // new connection string.
             session = null;

@@ -38,6 +38,8 @@ namespace System.Windows.Controls
     public class PasswordBox : FrameworkElement
     {
         public string Password { get; set; }
+
+        public Security.SecureString SecurePassword => new Net.NetworkCredential("", Password ?? "").SecurePassword;
     }
 }
 
