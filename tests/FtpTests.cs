@@ -1,10 +1,13 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using DataAcess;
+using MisaFen.Factory;
 using MisaFen.Manager;
 using MisaFen.Model;
 using MisaFen.ViewModel;
+using MisaFen.ViewModel.Helper;
 using Xunit;
 
 namespace MisaFen.Tests
@@ -12,6 +15,64 @@ namespace MisaFen.Tests
     public class FtpTests : Prostredi
     {
         public FtpTests() => SpustFtp();
+
+        [Fact]
+        public async Task J5_NewOrderWizardUploadsSavesAndNotifies()
+        {
+            SpustSmtp();
+            var hotovo = new TaskCompletionSource<Order>();
+            BaseViewModel.MessengerInstance.Register<Order>(MessengerEventName.PridanaNovaZakazka, o => hotovo.TrySetResult(o));
+            var mojeZakazky = new MyOrderViewModel();
+            var pruvodce = new AddOrderViewModel();
+            pruvodce.Zakazka.NazevZakazky = "Lávka";
+            pruvodce.Zakazka.Zadavatel.NazevZadatele = "Obec";
+            pruvodce.NavigujCommand.Execute(null);
+            pruvodce.NavigujCommand.Execute(null);
+            Assert.Equal(2, pruvodce.TransitionerIndex);
+            pruvodce.TepmFileCollection.Add(NovySoubor("zprava.pdf", "obsah zprávy"));
+            var kolega = pruvodce.Persons.Single(p => p.Person.UzivatelskeJmeno == "svoboda");
+            kolega.IsSelected = true;
+            kolega.Opravneni = Opravneni.ČTENÍ;
+
+            pruvodce.UlozZakazkuCommand.Execute(null);
+            Assert.True(pruvodce.EnableButton);
+            Assert.Empty(Directory.GetFileSystemEntries(FtpSlozka));
+
+            pruvodce.Zakazka.VedouciZakazky = pruvodce.PersonList.Single(p => p.UzivatelskeJmeno == "novak");
+            pruvodce.UlozZakazkuCommand.Execute(null);
+            var zakazka = await Dokonci(hotovo.Task);
+
+            var dokument = new ZakazkaManager(zakazka).NactiDokumentyKzakazce(Kolega).DokumentyCollection.Single();
+            Assert.Equal("obsah zprávy", File.ReadAllText(NaServeru(dokument.AktualniRevize.CestaKsouboru)));
+            Assert.Equal(Opravneni.ČTENÍ_ZÁPIS, dokument.Permissions[Uzivatel.IdentifikatorOsoby]);
+            Assert.Equal("Lávka", ZakazkaManager.DejVsechnyZakazkyProUzivatele(Kolega).Single().NazevZakazky);
+            Assert.Contains(mojeZakazky.OrdersCollection, o => o.NazevZakazky == "Lávka");
+            Assert.True(ZadavatelManager.Exist("Obec"));
+            Assert.Equal("Nová zakázka", ZpravaManager.DejVsechnyZpravyProUzivatele(Uzivatel).Single().Predmet);
+            Assert.Equal("Nová zakázka", ZpravaManager.DejVsechnyZpravyProUzivatele(Kolega).Single().Predmet);
+            OverEmaily("Nová zakázka", "novak@localhost", "svoboda@localhost");
+            Assert.Equal(3, LogManager.DejLog(zakazka).Count());
+            Assert.Equal(0, pruvodce.TransitionerIndex);
+        }
+
+        [Fact]
+        public async Task J5_FailedUploadIsRolledBack()
+        {
+            var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ_PRÁVA);
+            var tovarna = new DocumentFactory(zakazka.DokumentRootSlozka);
+            var prvni = await tovarna.CreateDocument(NovySoubor("a.txt", "a"));
+            var druhy = await tovarna.CreateDocument(NovySoubor("b.txt", "b"));
+            druhy.AktualniRevize.CestaKsouboru = prvni.AktualniRevize.CestaKsouboru + "/b.txt";
+            var chyba = new TaskCompletionSource<Order>();
+
+            var prubeh = new OrderProgresViewModel(new List<Document> { prvni, druhy }, zakazka, null, o => chyba.TrySetResult(o));
+            await Dokonci(chyba.Task);
+
+            Assert.True(prubeh.Error);
+            Assert.False(File.Exists(NaServeru(prvni.AktualniRevize.CestaKsouboru)));
+            Assert.Empty(DbContext.Session.All<Document>());
+            Assert.Empty(new ZakazkaManager(zakazka).NactiDokumentyKzakazce(Admin).DokumentyCollection);
+        }
 
         [Fact]
         public async Task J9_DownloadDocumentToChosenFolder()
@@ -40,6 +101,39 @@ namespace MisaFen.Tests
             Cekej(() => !File.Exists(NaServeru(dokument.AktualniRevize.CestaKsouboru)) && DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id) == null);
             Assert.True(File.Exists(NaServeru(zustava.AktualniRevize.CestaKsouboru)));
             Assert.Equal(new[] { zustava.Id }, new ZakazkaManager(zakazka).NactiDokumentyKzakazce(Admin).DokumentyCollection.Select(d => d.Id));
+        }
+    
+
+        [Fact]
+        public async Task J12_AddDocumentsToOrder()
+        {
+            var zakazka = NovaZakazka("Most", Uzivatel, Opravneni.ČTENÍ_ZÁPIS);
+            AuthUser.Login("novak", Heslo);
+            var pridani = new AddDocumentViewModel(zakazka);
+            pridani.TepmFileCollection.Add(NovySoubor("novy.txt", "nový soubor"));
+
+            pridani.SaveCommand.Execute(null);
+
+            Cekej(() => LogManager.DejLog(zakazka).Any());
+            var dokument = new ZakazkaManager(zakazka).NactiDokumentyKzakazce(Uzivatel).DokumentyCollection.Single();
+            Assert.Equal("nový soubor", File.ReadAllText(NaServeru(dokument.AktualniRevize.CestaKsouboru)));
+            Assert.Equal(Opravneni.ČTENÍ_ZÁPIS, dokument.Permissions[Uzivatel.IdentifikatorOsoby]);
+        }
+
+        [Fact]
+        public async Task J14_AddRevisionUploadsAndMakesItCurrent()
+        {
+            var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS);
+            var dokument = await NovyDokument(zakazka, "plan.txt", Admin, Opravneni.ČTENÍ_ZÁPIS);
+            var pridani = new AddRevizeViewModel(dokument, NovySoubor("plan2.txt", "verze 2"));
+            Cekej(() => pridani.NovaRevize != null);
+
+            pridani.SaveCommand.Execute(null);
+
+            Cekej(() => LogManager.DejLog(zakazka).Any());
+            var ulozeny = DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id);
+            Assert.Equal(2, ulozeny.ListRevisions.Count);
+            Assert.Equal("verze 2", File.ReadAllText(NaServeru(ulozeny.AktualniRevize.CestaKsouboru)));
         }
     }
 }

@@ -9,6 +9,7 @@ using System;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -152,6 +153,19 @@ namespace MisaFen.Tests
             zakazka.DokumentyCollection.Add(dokument);
             new ZakazkaManager(zakazka).UlozZakazku();
             return dokument;
+        }
+
+        protected static async Task<T> Dokonci<T>(Task<T> uloha)
+        {
+            Assert.Same(uloha, await Task.WhenAny(uloha, Task.Delay(30000)));
+            return await uloha;
+        }
+
+        protected void OverEmaily(string predmet, params string[] prijemci)
+        {
+            Cekej(() => Smtp.ReceivedEmailCount >= prijemci.Length);
+            Assert.Equal(prijemci, Smtp.ReceivedEmail.SelectMany(email => email.ToAddresses).Select(adresa => adresa.Address).OrderBy(a => a));
+            Assert.All(Smtp.ReceivedEmail, email => Assert.Equal(predmet, email.Subject));
         }
 
         protected string NaServeru(string vzdalenaCesta) => Path.Combine(FtpSlozka, vzdalenaCesta);

@@ -192,7 +192,7 @@ namespace MisaFen.Manager
             });
 			
 
-			DbContext.Session.AddOrUpdate(doc);
+			DbContext.Session.AddOrUpdate<Document>(doc);
 		}
 
 		public async Task DownloadDocument(string cilovaAdresa)
