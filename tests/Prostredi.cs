@@ -168,6 +168,19 @@ namespace MisaFen.Tests
             Assert.All(Smtp.ReceivedEmail, email => Assert.Equal(predmet, email.Subject));
         }
 
+        /// <summary>
+        /// A WPF control made by name, as the tests cannot reference WPF: its properties are set by
+        /// reflection.
+        /// </summary>
+        protected static object Ovladac(string typ, string vlastnost, object hodnota)
+        {
+            var ovladac = Activator.CreateInstance(Type.GetType($"System.Windows.Controls.{typ}, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+            ovladac.GetType().GetProperty(vlastnost).SetValue(ovladac, hodnota);
+            return ovladac;
+        }
+
+        protected static object HesloBox(string heslo) => Ovladac("PasswordBox", "Password", heslo);
+
         protected string NaServeru(string vzdalenaCesta) => Path.Combine(FtpSlozka, vzdalenaCesta);
 
         protected string NovySoubor(string nazev, string obsah)
