@@ -23,6 +23,11 @@ namespace System.Windows
     {
         public string Name { get; set; }
     }
+
+    public class Window : Controls.ContentControl
+    {
+        public bool? ShowDialog() => throw new NotSupportedException("The tests show no windows.");
+    }
 }
 
 namespace System.Windows.Controls
@@ -32,6 +37,10 @@ namespace System.Windows.Controls
     }
 
     public class TabItem : ContentControl
+    {
+    }
+
+    public class WebBrowser : FrameworkElement
     {
     }
 
