@@ -50,7 +50,7 @@ namespace MisaFen.Tests
             Assert.True(ZadavatelManager.Exist("Obec"));
             Assert.Equal("Nová zakázka", ZpravaManager.DejVsechnyZpravyProUzivatele(Uzivatel).Single().Predmet);
             Assert.Equal("Nová zakázka", ZpravaManager.DejVsechnyZpravyProUzivatele(Kolega).Single().Predmet);
-            OverEmaily("Nová zakázka", "novak@localhost", "svoboda@localhost");
+            OverEmaily("Nová zakázka", "novak@misafen.test", "svoboda@misafen.test");
             Assert.Equal(3, LogManager.DejLog(zakazka).Count());
             Assert.Equal(0, pruvodce.TransitionerIndex);
         }

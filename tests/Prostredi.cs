@@ -49,7 +49,7 @@ namespace MisaFen.Tests
             Admin = NovaOsoba("admin", Role.Administrator);
             Uzivatel = NovaOsoba("novak", Role.Uživatel);
             Kolega = NovaOsoba("svoboda", Role.Uživatel);
-            DbContext.Session.Add(new GSetting { AdresaFTP = "localhost", UserFTP = "misafen", HesloFTP = Zasifruj("ftpheslo"), Smtp = "localhost", EmailJmeno = "misafen@localhost" });
+            DbContext.Session.Add(new GSetting { AdresaFTP = "localhost", UserFTP = "misafen", HesloFTP = Zasifruj("ftpheslo"), Smtp = "localhost", EmailJmeno = "misafen@misafen.test" });
             GlobalSettings.NactiNastaveni();
             AuthUser.Login("admin", Heslo);
         }
@@ -81,7 +81,7 @@ namespace MisaFen.Tests
         {
             var osoba = new Person
             {
-                UzivatelskeJmeno = jmeno, Jmeno = jmeno, Prijmeni = "Test", Email = jmeno + "@localhost", RoleOsoby = role,
+                UzivatelskeJmeno = jmeno, Jmeno = jmeno, Prijmeni = "Test", Email = jmeno + "@misafen.test", RoleOsoby = role,
                 Heslo = Encryption.CreateHashPassword(Heslo), IdentifikatorOsoby = Guid.NewGuid().ToString()
             };
             DbContext.Session.Add(osoba);

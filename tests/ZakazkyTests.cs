@@ -233,7 +233,7 @@ namespace MisaFen.Tests
 
             dialog.PovrditCommand.Execute(null);
 
-            OverEmaily("Stali jste se spolupracovníkem na zakázce", "svoboda@localhost");
+            OverEmaily("Stali jste se spolupracovníkem na zakázce", "svoboda@misafen.test");
             Cekej(() => LogManager.DejLog(zakazka).Any());
             Assert.Equal("Most", ZakazkaManager.DejVsechnyZakazkyProUzivatele(Kolega).Single().NazevZakazky);
             Assert.Equal(Opravneni.ČTENÍ_ZÁPIS, DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id).Permissions[Kolega.IdentifikatorOsoby]);
