@@ -23,15 +23,21 @@ namespace MisaFen.Tests
             Assert.Equal(2, osoby.PersonCollection.Count);
         }
 
+        private static AddPersonViewModel Formular()
+        {
+            var formular = new AddPersonViewModel();
+            formular.Person.UzivatelskeJmeno = "dvorak";
+            formular.Person.Jmeno = "Jan";
+            formular.Person.Prijmeni = "Dvořák";
+            formular.Person.Email = "dvorak@misafen.test";
+            formular.Person.RoleOsoby = Role.Uživatel;
+            return formular;
+        }
+
         [Fact]
         public void J18_AddAndEditPersonWithHashedPassword()
         {
-            var pridani = new AddPersonViewModel();
-            pridani.Person.UzivatelskeJmeno = "dvorak";
-            pridani.Person.Jmeno = "Jan";
-            pridani.Person.Prijmeni = "Dvořák";
-            pridani.Person.Email = "dvorak@misafen.test";
-            pridani.Person.RoleOsoby = Role.Uživatel;
+            var pridani = Formular();
 
             pridani.PridejOdobuCommand.Execute(HesloBox("noveheslo"));
             Assert.NotEqual("noveheslo", new PersonManager().DejOsobu("dvorak").Heslo);
@@ -46,11 +52,7 @@ namespace MisaFen.Tests
         [Fact]
         public void InvalidPersonIsNotSaved()
         {
-            var bezHesla = new AddPersonViewModel();
-            bezHesla.Person.UzivatelskeJmeno = "dvorak";
-            bezHesla.Person.Jmeno = "Jan";
-            bezHesla.Person.Prijmeni = "Dvořák";
-            bezHesla.Person.Email = "dvorak@misafen.test";
+            var bezHesla = Formular();
             bezHesla.PridejOdobuCommand.Execute(HesloBox(""));
 
             var spatnyEmail = new AddPersonViewModel(new PersonManager().DejOsobu("novak"));
