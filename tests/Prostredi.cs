@@ -29,13 +29,14 @@ namespace MisaFen.Tests
     public abstract class Prostredi : IDisposable
     {
         protected const string Heslo = "heslo1234";
+        private const string Wpf = "PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35";
         private static readonly Principal SdilenyPrincipal = new Principal();
         private Process _ftp;
 
         static Prostredi()
         {
             AppDomain.CurrentDomain.SetThreadPrincipal(SdilenyPrincipal);
-            Activator.CreateInstance(Type.GetType("System.Windows.Application, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+            Activator.CreateInstance(Type.GetType("System.Windows.Application, " + Wpf, true));
         }
 
         protected Prostredi()
@@ -174,7 +175,7 @@ namespace MisaFen.Tests
         /// </summary>
         protected static object Ovladac(string typ, string vlastnost, object hodnota)
         {
-            var ovladac = Activator.CreateInstance(Type.GetType($"System.Windows.Controls.{typ}, PresentationFramework, Version=4.0.0.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35", true));
+            var ovladac = Activator.CreateInstance(Type.GetType($"System.Windows.Controls.{typ}, {Wpf}", true));
             ovladac.GetType().GetProperty(vlastnost).SetValue(ovladac, hodnota);
             return ovladac;
         }

@@ -169,6 +169,7 @@ namespace MisaFen.Tests
 
         private static Document DokumentSRevizi(double velikost, string typ)
         {
+            // Documents with other ids, as SelecteDocument ignores one equal to the current.
             var dokument = new Document { Id = (int)velikost };
             dokument.ListRevisions.Add(new Revize { Velikost = velikost, TypeDocument = typ, NazevSouboruRevize = "soubor" + typ });
             return dokument;

@@ -1,8 +1,8 @@
 /*
  * Stand-in for WPF's PresentationFramework, used only by the tests under Mono, which has no WPF.
  * It holds the types that the tested classes keep in fields or call, with no rendering: an
- * Application that is only there once created, a PasswordBox that keeps its text, and plain
- * controls that keep their name.
+ * Application that is only there once created, a PasswordBox that keeps its text, plain
+ * controls that keep their name, and a Window that cannot be shown.
  */
 using System.ComponentModel;
 using System.Windows.Threading;
