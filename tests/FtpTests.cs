@@ -39,6 +39,8 @@ namespace MisaFen.Tests
             Assert.Empty(Directory.GetFileSystemEntries(FtpSlozka));
 
             pruvodce.Zakazka.VedouciZakazky = pruvodce.PersonList.Single(p => p.UzivatelskeJmeno == "novak");
+            var zmeny = new List<string>();
+            pruvodce.PropertyChanged += (s, e) => zmeny.Add(e.PropertyName);
             pruvodce.UlozZakazkuCommand.Execute(null);
             var zakazka = await Dokonci(hotovo.Task);
 
@@ -53,6 +55,7 @@ namespace MisaFen.Tests
             OverEmaily("Nová zakázka", "novak@misafen.test", "svoboda@misafen.test");
             Assert.Equal(3, LogManager.DejLog(zakazka).Count());
             Assert.Equal(0, pruvodce.TransitionerIndex);
+            Assert.Subset(new HashSet<string>(zmeny), new HashSet<string> { "TepmFileCollection", "Persons", "PersonList", "ZadavatelCollection" });
         }
 
         [Fact]
@@ -95,14 +98,32 @@ namespace MisaFen.Tests
             var dokument = await NovyDokument(zakazka, "smazat.txt", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ);
             var detail = new OrderDetailViewModel(zakazka);
             detail.SelecteDocument = detail.Order.DokumentyCollection.Single(d => d.Name == "smazat.txt");
+            // As the view's ListBox does once the document leaves the order.
+            detail.Order.DokumentyCollection.CollectionChanged += (s, e) => detail.SelecteDocument = null;
 
-            detail.OdstranitDokumentCommand.Execute(null);
-
-            Cekej(() => !File.Exists(NaServeru(dokument.AktualniRevize.CestaKsouboru)) && DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id) == null);
+            Assert.Null(await Spust(detail.OdstranitDokumentCommand));
+            Assert.False(File.Exists(NaServeru(dokument.AktualniRevize.CestaKsouboru)));
+            Assert.Null(DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id));
             Assert.True(File.Exists(NaServeru(zustava.AktualniRevize.CestaKsouboru)));
             Assert.Equal(new[] { zustava.Id }, new ZakazkaManager(zakazka).NactiDokumentyKzakazce(Admin).DokumentyCollection.Select(d => d.Id));
+            Assert.Contains("smazat.txt", LogManager.DejLog(zakazka).Single().PopisAktivity);
         }
-    
+
+        [Fact]
+        public async Task J11_DeleteWithFtpStoppedShowsErrorAndKeepsDocument()
+        {
+            var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ_PRÁVA);
+            var dokument = await NovyDokument(zakazka, "smazat.txt", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ);
+            var detail = new OrderDetailViewModel(zakazka);
+            detail.SelecteDocument = detail.Order.DokumentyCollection.Single();
+            ZastavFtp();
+
+            Assert.Null(await Spust(detail.OdstranitDokumentCommand));
+            Assert.NotNull(DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id));
+            Assert.Single(new ZakazkaManager(zakazka).NactiDokumentyKzakazce(Admin).DokumentyCollection);
+            Assert.Empty(LogManager.DejLog(zakazka));
+        }
+
 
         [Fact]
         public async Task J12_AddDocumentsToOrder()
@@ -134,6 +155,21 @@ namespace MisaFen.Tests
             var ulozeny = DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id);
             Assert.Equal(2, ulozeny.ListRevisions.Count);
             Assert.Equal("verze 2", File.ReadAllText(NaServeru(ulozeny.AktualniRevize.CestaKsouboru)));
+        }
+
+        [Fact]
+        public async Task J14_FailedRevisionUploadShowsErrorAndKeepsRevisions()
+        {
+            var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS);
+            var dokument = await NovyDokument(zakazka, "plan.txt", Admin, Opravneni.ČTENÍ_ZÁPIS);
+            var pridani = new AddRevizeViewModel(dokument, NovySoubor("plan2.txt", "verze 2"));
+            Cekej(() => pridani.NovaRevize != null);
+            ZastavFtp();
+
+            Assert.Null(await Spust(pridani.SaveCommand));
+            Assert.False(pridani.IsWorking);
+            Assert.Single(dokument.ListRevisions);
+            Assert.Single(DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id).ListRevisions);
         }
     }
 }

@@ -14,6 +14,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using DataAcess;
 using MisaFen.Factory;
 using MisaFen.Helper;
@@ -21,6 +22,7 @@ using MisaFen.Manager;
 using MisaFen.Model;
 using netDumbster.smtp;
 using Xunit;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
@@ -65,11 +67,7 @@ namespace MisaFen.Tests
 
         public void Dispose()
         {
-            if (_ftp != null && !_ftp.HasExited)
-            {
-                _ftp.Kill();
-                _ftp.WaitForExit();
-            }
+            ZastavFtp();
             Smtp?.Dispose();
             try { AuthUser.LogOut(); } catch (ArgumentException) { }
             Directory.Delete(Slozka, true);
@@ -110,6 +108,13 @@ namespace MisaFen.Tests
                 }
             }
             throw new TimeoutException("FTP server did not start.");
+        }
+
+        protected void ZastavFtp()
+        {
+            if (_ftp == null || _ftp.HasExited) return;
+            _ftp.Kill();
+            _ftp.WaitForExit();
         }
 
         protected void SpustSmtp()
@@ -154,6 +159,26 @@ namespace MisaFen.Tests
             zakazka.DokumentyCollection.Add(dokument);
             new ZakazkaManager(zakazka).UlozZakazku();
             return dokument;
+        }
+
+        /// <summary>
+        /// Runs a command and waits for the async void work that it starts, which xunit's context
+        /// tracks; returns the exception that escaped that work, if any.
+        /// </summary>
+        protected static Task<Exception> Spust(ICommand prikaz)
+        {
+            var kontext = new AsyncTestSyncContext(null);
+            var puvodni = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(kontext);
+            try
+            {
+                prikaz.Execute(null);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(puvodni);
+            }
+            return kontext.WaitForCompletionAsync();
         }
 
         protected static async Task<T> Dokonci<T>(Task<T> uloha)

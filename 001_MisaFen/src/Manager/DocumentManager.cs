@@ -45,14 +45,14 @@ namespace MisaFen.Manager
 		/// Deletes the server file, then removes the revision from the list and saves. That save
 		/// throws if the stored document changed after it was loaded.
 		/// </summary>
-		public async void OdstranitRevizi(Revize novaRevize)
+		public async Task OdstranitRevizi(Revize novaRevize)
 		{
 			await FilesWorking.DeleteFileAsync(novaRevize.CestaKsouboru);
 			_zpracovavanyDockument.ListRevisions.Remove(novaRevize);
 			UpdateDocument(_zpracovavanyDockument);
 		}
 
-		public async void VymazDokument()
+		public async Task VymazDokument()
 		{
 			// Smazání fyzických souborů revizí.
 			foreach (var document in _zpracovavanyDockument.ListRevisions)

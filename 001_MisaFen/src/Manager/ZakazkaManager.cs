@@ -123,10 +123,10 @@ namespace MisaFen.Manager
         /// <summary>
         /// Takes the document out of the order and deletes its files and its record.
         /// </summary>
-        public void VymazDokument(Document dokument)
+        public async Task VymazDokument(Document dokument)
         {
             _zakazka.DokumentyCollection.Remove(dokument);
-            new DocumentManager(dokument).VymazDokument();
+            await new DocumentManager(dokument).VymazDokument();
         }
 
         public static int PocetZakazek(Func<Order, bool> podminka)

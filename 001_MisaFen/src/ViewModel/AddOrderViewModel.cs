@@ -113,6 +113,11 @@ namespace MisaFen.ViewModel
             NavigujCommand = new DelegateCommand(Dalsi);
             Persons = SeznamUzivatelu();
             ZadavatelCollection = SeznamZadavatelu();
+            // The lists are replaced, so the view is told to take the new ones.
+            OnPropertyChanged(nameof(TepmFileCollection));
+            OnPropertyChanged(nameof(Persons));
+            OnPropertyChanged(nameof(PersonList));
+            OnPropertyChanged(nameof(ZadavatelCollection));
         }
 
         private void Dalsi(object obj)

@@ -92,7 +92,7 @@ namespace MisaFen.ViewModel
 	            try
 	            {
 		            var docManager = new  DocumentManager(document);
-		            docManager.OdstranitRevizi(NovaRevize);
+		            await docManager.OdstranitRevizi(NovaRevize);
 	            }
 	            catch (Exception){}
 	            // IsWorking is reset only on failure, because on success the dialog closes.

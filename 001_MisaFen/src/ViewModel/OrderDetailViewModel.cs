@@ -299,21 +299,22 @@ namespace MisaFen.ViewModel
         /// Metoda pro odstranění souboru
         /// </summary>
         /// <param name="o"></param>
-        private void OdstranitDokumentZeZakázky(object o)
+        private async void OdstranitDokumentZeZakázky(object o)
         {
             try
             {
                 // Removing needs ČTENÍ_ZÁPIS_MAZÁNÍ on the document. The removal is persisted with
                 // the whole order before it is logged.
                 AuthUser.OverOpravneni(SelecteDocument, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ);
+                // The view clears SelecteDocument once the document leaves the order, so the log
+                // line and the message name it through this local.
+                var dokument = SelecteDocument;
                 var manager = new ZakazkaManager(Order);
-                manager.VymazDokument(SelecteDocument);
+                await manager.VymazDokument(dokument);
                 manager.UlozCelouZakazku();
                 LogManager.ZapisLog(Order,
-                    $"Uživatel {AuthUser.Uzivatel.CeleJmeno} odstranil soubor {SelecteDocument.AktualniRevize.NazevSouboruRevize}.");
-                // SelecteDocument is not cleared here, so it still names the removed document for
-                // the log line and the message.
-                MessageQueue.Enqueue($"Soubor {SelecteDocument.AktualniRevize.NazevSouboruRevize} byl úspěšně odstraněn. ");
+                    $"Uživatel {AuthUser.Uzivatel.CeleJmeno} odstranil soubor {dokument.AktualniRevize.NazevSouboruRevize}.");
+                MessageQueue.Enqueue($"Soubor {dokument.AktualniRevize.NazevSouboruRevize} byl úspěšně odstraněn. ");
             }
             catch (Exception e)
             {
