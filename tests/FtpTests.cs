@@ -124,7 +124,6 @@ namespace MisaFen.Tests
             Assert.Empty(LogManager.DejLog(zakazka));
         }
 
-
         [Fact]
         public async Task J12_AddDocumentsToOrder()
         {
