@@ -88,6 +88,9 @@ namespace MisaFen.Tests
             await new DocumentManager(dokument).DownloadDocument(cil);
 
             Assert.Equal("obsah vykres.pdf", File.ReadAllText(cil));
+            var detail = new OrderDetailViewModel(zakazka) { SelecteDocument = dokument };
+            Assert.Null(await Spust(detail.DownloadCommand));
+            Assert.Empty(LogManager.DejLog(zakazka));
         }
 
         [Fact]
@@ -169,6 +172,9 @@ namespace MisaFen.Tests
             Assert.False(pridani.IsWorking);
             Assert.Single(dokument.ListRevisions);
             Assert.Single(DbContext.Session.FindOne<Document>(d => d.Id == dokument.Id).ListRevisions);
+            AddRevizeViewModel chybejici = null;
+            Assert.Null(await Spust(() => chybejici = new AddRevizeViewModel(dokument, Path.Combine(Slozka, "chybi.txt"))));
+            Assert.Null(chybejici.NovaRevize);
         }
     }
 }

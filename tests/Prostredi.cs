@@ -161,18 +161,20 @@ namespace MisaFen.Tests
             return dokument;
         }
 
+        protected static Task<Exception> Spust(ICommand prikaz) => Spust(() => prikaz.Execute(null));
+
         /// <summary>
-        /// Runs a command and waits for the async void work that it starts, which xunit's context
-        /// tracks; returns the exception that escaped that work, if any.
+        /// Runs a command or a constructor and waits for the async void work that it starts, which
+        /// xunit's context tracks; returns the exception that escaped that work, if any.
         /// </summary>
-        protected static Task<Exception> Spust(ICommand prikaz)
+        protected static Task<Exception> Spust(Action akce)
         {
             var kontext = new AsyncTestSyncContext(null);
             var puvodni = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(kontext);
             try
             {
-                prikaz.Execute(null);
+                akce();
             }
             finally
             {

@@ -35,7 +35,8 @@ namespace MisaFen.ViewModel
 
         public AddRevizeViewModel()
         {
-            SaveCommand = new DelegateCommand((o) => { SaveDocument(); });
+            // Saving waits until CreateRevision has built the revision.
+            SaveCommand = new DelegateCommand((o) => { SaveDocument(); }, o => NovaRevize != null);
         }
 
         public ICommand SaveCommand { get; set; }
@@ -62,8 +63,15 @@ namespace MisaFen.ViewModel
 
         private async void VytvorRevizi()
         {
-            var revizeFactory = new RevizeFactory();
-            NovaRevize = await revizeFactory.CreateRevision(cesta, document.RootFolder, AuthUser.Uzivatel);
+            try
+            {
+                var revizeFactory = new RevizeFactory();
+                NovaRevize = await revizeFactory.CreateRevision(cesta, document.RootFolder, AuthUser.Uzivatel);
+            }
+            catch (Exception e)
+            {
+                Dialogs.ShowErrorDialog("Soubor revize se nepodařilo načíst.\n" + e.Message);
+            }
         }
 
         private async void SaveDocument()

@@ -28,7 +28,7 @@ namespace MisaFen.ViewModel
     public class MyOrderViewModel : BaseViewModel
     {
         private DateTime? _dateTimeDo;
-        private ObservableCollection<Order> _ordersCollection;
+        private ObservableCollection<Order> _ordersCollection = new ObservableCollection<Order>();
         private Order _selectedOrder;
 
         //Konstruktor
@@ -202,8 +202,8 @@ namespace MisaFen.ViewModel
         private void NactiZakazky()
         {
             // Loads the orders belonging to the current principal's identity, which must be a
-            // Person. On failure the list keeps its previous value, or stays null on first load,
-            // and an error dialog shows the exception.
+            // Person. On failure the list keeps its previous value, which starts empty, and an
+            // error dialog shows the exception.
             try
             {
                 OrdersCollection =

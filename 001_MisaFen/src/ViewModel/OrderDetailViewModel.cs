@@ -190,15 +190,13 @@ namespace MisaFen.ViewModel
                 if (dialog.ShowDialog() == true)
                 {
                     var tmpManager = new DocumentManager(SelecteDocument);
-                    // The snackbar is queued only after the awaited download finishes. The log
-                    // line below sits outside the if, so it also runs when the dialog is
-                    // cancelled.
+                    // The snackbar and the log line follow the awaited download, so a cancelled
+                    // dialog logs nothing.
                     await tmpManager.DownloadDocument(dialog.FileName);
                     MessageQueue.Enqueue("Stahování souboru dokončeno.");
+                    LogManager.ZapisLog(Order,
+                        $"Uživatel {AuthUser.Uzivatel.CeleJmeno} stáhnul soubor {SelecteDocument.AktualniRevize.NazevSouboruRevize} ");
                 }
-
-                LogManager.ZapisLog(Order,
-                    $"Uživatel {AuthUser.Uzivatel.CeleJmeno} stáhnul soubor {SelecteDocument.AktualniRevize.NazevSouboruRevize} ");
             }
             catch (Exception e)
             {
@@ -268,7 +266,7 @@ namespace MisaFen.ViewModel
                     return;
                 }
 
-                if (!PovoleneSouboryList.Contains(SelecteDocument.AktualniRevize.TypeDocument))
+                if (!PovoleneSouboryList.Contains(SelecteDocument.AktualniRevize.TypeDocument.ToLowerInvariant()))
                 {
                     MessageQueue.Enqueue("Pro zvolený typ souboru není náhled k dispozici.");
                     return;

@@ -2,7 +2,8 @@
  * Stand-in for WPF's PresentationFramework, used only by the tests under Mono, which has no WPF.
  * It holds the types that the tested classes keep in fields or call, with no rendering: an
  * Application that is only there once created, a PasswordBox that keeps its text, plain
- * controls that keep their name, and a Window that cannot be shown.
+ * controls that keep their name, a Window that cannot be shown and a save dialog that the user
+ * always cancels.
  */
 using System.ComponentModel;
 using System.Windows.Threading;
@@ -59,5 +60,25 @@ namespace System.Windows.Data
         public object Source { get; set; }
 
         public SortDescriptionCollection SortDescriptions { get; } = new SortDescriptionCollection();
+    }
+}
+
+namespace Microsoft.Win32
+{
+    public class CommonDialog
+    {
+        public bool? ShowDialog() => false;
+    }
+
+    public class FileDialog : CommonDialog
+    {
+        public string InitialDirectory { get; set; }
+        public string FileName { get; set; }
+        public string DefaultExt { get; set; }
+        public string Filter { get; set; }
+    }
+
+    public class SaveFileDialog : FileDialog
+    {
     }
 }
