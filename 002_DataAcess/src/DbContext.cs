@@ -6,9 +6,9 @@ namespace DataAcess
 
     public static class DbContext
     {
-        private static IRepository session;
+        private static IRepository _session;
 
-        private static SecureString Path { get; set; }
+        private static SecureString ConnectionString { get; set; }
 
         public static IRepository Session => GetOrCreateSession();
 
@@ -18,17 +18,17 @@ namespace DataAcess
         /// </summary>
         private static IRepository GetOrCreateSession()
         {
-            if (session == null)
+            if (_session == null)
             {
-                if (Path == null)
+                if (ConnectionString == null)
                 {
                     throw new System.InvalidOperationException("Cesta k databázi není nastavena.");
                 }
 
-                session = new LiteDbRepository(Path);
+                _session = new LiteDbRepository(ConnectionString);
             }
 
-            return session;
+            return _session;
         }
 
         /// <summary>
@@ -40,10 +40,10 @@ namespace DataAcess
             // The whole connection string, file name and password, is kept in a SecureString. The
             // password is read from the "passDBGlobal" app setting. Shared mode lets the program's
             // background tasks open the file while another call has it open.
-            Path = new NetworkCredential("", $"Filename={cesta}; Password={ConfigurationManager.AppSettings["passDBGlobal"]}; Connection=shared").SecurePassword;
+            ConnectionString = new NetworkCredential("", $"Filename={cesta}; Password={ConfigurationManager.AppSettings["passDBGlobal"]}; Connection=shared").SecurePassword;
             // Dropping the old session makes the next Session access build a repository with the
             // new connection string.
-            session = null;
+            _session = null;
         }
     }
 }

@@ -15,19 +15,18 @@ namespace DataAcess
     public class LiteDbRepository : IRepository
     {
         /// <summary>
-        /// This holds the full LiteDB connection string, not just a file path. It is null when the
-        /// parameterless constructor is used.
+        /// It is null when the parameterless constructor is used.
         /// </summary>
-        private readonly SecureString path;
+        private readonly SecureString _connectionString;
 
         public LiteDbRepository()
         {
 
         }
 
-        public LiteDbRepository(SecureString cestaDb)
+        public LiteDbRepository(SecureString connectionString)
         {
-            path = cestaDb;
+            _connectionString = connectionString;
         }
 
         /// <summary>
@@ -38,7 +37,7 @@ namespace DataAcess
         {
             // The SecureString is turned back into a plain string on each call because
             // LiteDatabase takes the connection string as text.
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // Deletes every document matching the predicate. Zero matches is not an error
                 // here, unlike Delete(item).
@@ -53,7 +52,7 @@ namespace DataAcess
         /// <param name="id">ID</param>
         public T LazyLoad<T>(string path, int id) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", this.path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // The string names the reference field to fill in, e.g. "autor". The id is matched
                 // against the document's int _id.
@@ -68,7 +67,7 @@ namespace DataAcess
         /// <param name="co">Što budem hledat</param>
         public T LazyLoad<T>(string path, T co) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", this.path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // The lookup is by the object's id, the key that the models' Equals compares.
                 return db.GetCollection<T>().Include(path).FindById(db.Mapper.ToDocument(co)["_id"]);
@@ -82,7 +81,7 @@ namespace DataAcess
         /// <param name="kdo">Podle čeho filtrovat v co</param>
         public T LazyLoad<T, K>(Expression<Func<T, K>> co, T kdo) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // The include is given as a member expression instead of a field-name string.
                 return db.GetCollection<T>().Include(co).FindById(db.Mapper.ToDocument(kdo)["_id"]);
@@ -102,7 +101,7 @@ namespace DataAcess
             }
             else
             {
-                using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+                using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
                 {
                     // The document is deleted by the object's id. If nothing matched, the call
                     // throws instead of returning quietly.
@@ -119,7 +118,7 @@ namespace DataAcess
         /// </summary>
         public void DeleteAll<T>() where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // This drops the collection named after the type's simple name, which is the name
                 // GetCollection<T>() uses by default. Two types with the same name in different
@@ -138,7 +137,7 @@ namespace DataAcess
         {
             // This is an explicit interface implementation, so it is callable only through
             // IRepository. The default skip 0 and limit int.MaxValue come from the interface.
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 return db.GetCollection<T>().Find(expression, skip, limit).ToList();
             }
@@ -150,7 +149,7 @@ namespace DataAcess
         /// <param name="expression">Lambda výraz</param>
         public T FindOne<T>(Expression<Func<T, bool>> expression) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // This returns null when no document matches.
                 return db.GetCollection<T>().FindOne(expression);
@@ -162,7 +161,7 @@ namespace DataAcess
         /// </summary>
         public IEnumerable<T> All<T>() where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 return db.GetCollection<T>().FindAll().ToList();
             }
@@ -173,7 +172,7 @@ namespace DataAcess
         /// </summary>
         public IEnumerable<T> All<T, TK>(Expression<Func<T, TK>> includeExpression) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // Referenced documents named by the expression are loaded into each returned item.
                 return db.GetCollection<T>().Include(includeExpression).FindAll().ToList();
@@ -186,7 +185,7 @@ namespace DataAcess
         /// <param name="item">Informace do kolekce jaké</param>
         public void Add<T>(T item) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // LiteDB assigns the id on insert when the object's id is empty.
                 db.GetCollection<T>().Insert(item);
@@ -199,7 +198,7 @@ namespace DataAcess
         /// <param name="item">Informace do kolekce jaké</param>
         public void Update<T>(T item) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // The document is located by its id.
                 db.GetCollection<T>().Update(item);
@@ -212,7 +211,7 @@ namespace DataAcess
         /// <param name="item">Informace do kolekce jaké</param>
         public void AddOrUpdate<T>(T item) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // The document is inserted if no document has its id, and replaced otherwise.
                 db.GetCollection<T>().Upsert(item);
@@ -225,7 +224,7 @@ namespace DataAcess
         /// <param name="item">Informace do kolekce jaké</param>
         public void AddOrUpdate<T>(IEnumerable<T> item) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // The whole sequence is upserted within a single open database.
                 db.GetCollection<T>().Upsert(item);
@@ -238,7 +237,7 @@ namespace DataAcess
         /// <param name="items">Informace do kolekce jaké</param>
         public void Add<T>(IEnumerable<T> items) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 db.GetCollection<T>().Insert(items);
             }
@@ -250,7 +249,7 @@ namespace DataAcess
         /// <param name="expression">Lambda výraz</param>
         public bool Exist<T>(Expression<Func<T, bool>> expression) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 return db.GetCollection<T>().Exists(expression);
             }
@@ -261,7 +260,7 @@ namespace DataAcess
         /// </summary>
         public bool CreateIndex<T>(Expression<Func<T, object>> co) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // The false argument makes the index non-unique, so duplicate values are allowed.
                 // The result is true only if the index was newly created.
@@ -277,7 +276,7 @@ namespace DataAcess
         /// <param name="co">kolekce jaká</param>
         public int Count<T>(Expression<Func<T, bool>> co) where T : class, new()
         {
-            using (var db = new LiteDatabase(new NetworkCredential("", path).Password))
+            using (var db = new LiteDatabase(new NetworkCredential("", _connectionString).Password))
             {
                 // Counts only the documents matching the predicate. An empty collection gives 0.
                 return db.GetCollection<T>().Count(co);
