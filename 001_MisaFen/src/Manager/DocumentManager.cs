@@ -20,11 +20,11 @@ namespace MisaFen.Manager
 		/// The parameterless constructor leaves this null, so members that read it then throw.
 		/// Members that take documents as arguments still work.
 		/// </summary>
-		private readonly Document _zpracovavanyDockument;
+		private readonly Document _zpracovavanyDokument;
 
-		public DocumentManager(Document zpracovavanyDockument)
+		public DocumentManager(Document zpracovavanyDokument)
 		{
-			_zpracovavanyDockument = zpracovavanyDockument;
+			_zpracovavanyDokument = zpracovavanyDokument;
 		}
 
 		public DocumentManager()
@@ -38,7 +38,7 @@ namespace MisaFen.Manager
 		public async Task PridejRevizi(Revize novaRevize)
 		{
 			await FilesWorking.CopyFileToFtp(novaRevize.OriginalCesta, novaRevize.CestaKsouboru);
-			_zpracovavanyDockument.ListRevisions.Add(novaRevize);
+			_zpracovavanyDokument.ListRevisions.Add(novaRevize);
 		}
 
 		/// <summary>
@@ -48,18 +48,18 @@ namespace MisaFen.Manager
 		public async Task OdstranitRevizi(Revize novaRevize)
 		{
 			await FilesWorking.DeleteFileAsync(novaRevize.CestaKsouboru);
-			_zpracovavanyDockument.ListRevisions.Remove(novaRevize);
-			UpdateDocument(_zpracovavanyDockument);
+			_zpracovavanyDokument.ListRevisions.Remove(novaRevize);
+			UpdateDocument(_zpracovavanyDokument);
 		}
 
 		public async Task VymazDokument()
 		{
 			// Smazání fyzických souborů revizí.
-			foreach (var document in _zpracovavanyDockument.ListRevisions)
+			foreach (var revize in _zpracovavanyDokument.ListRevisions)
 			{
-				await FilesWorking.DeleteFileAsync(document.CestaKsouboru);
+				await FilesWorking.DeleteFileAsync(revize.CestaKsouboru);
 			}
-			DbContext.Session.Delete(_zpracovavanyDockument);
+			DbContext.Session.Delete(_zpracovavanyDokument);
 		}
 
 		/// <summary>
@@ -88,25 +88,25 @@ namespace MisaFen.Manager
 		/// </summary>
 		public void PridejAktualizujOpravneni(string osobniIdentifikator, Opravneni opravneni)
 		{
-			if (_zpracovavanyDockument.Permissions.ContainsKey(osobniIdentifikator))
+			if (_zpracovavanyDokument.Permissions.ContainsKey(osobniIdentifikator))
 			{
 				if (opravneni == Opravneni.BEZ_OPRÁVNĚNÍ)
 				{
-					_zpracovavanyDockument.Permissions.Remove(osobniIdentifikator);
+					_zpracovavanyDokument.Permissions.Remove(osobniIdentifikator);
 					return;
 				}
-				_zpracovavanyDockument.Permissions[osobniIdentifikator] = opravneni;
+				_zpracovavanyDokument.Permissions[osobniIdentifikator] = opravneni;
 			}
 			else
 			{
-				_zpracovavanyDockument.Permissions.Add(osobniIdentifikator, opravneni);
+				_zpracovavanyDokument.Permissions.Add(osobniIdentifikator, opravneni);
 			}
 		}
 
 		public List<KeyValuePair<Person, Opravneni>> NactiOpravneneOsobyOpravneni()
 		{
 			var seznamKeyValue = new List<KeyValuePair<Person, Opravneni>>();
-			foreach (var oPermission in _zpracovavanyDockument.Permissions)
+			foreach (var oPermission in _zpracovavanyDokument.Permissions)
 			{
 				seznamKeyValue.Add(
 					new KeyValuePair<Person, Opravneni>(DbContext.Session.FindOne<Person>(person => person.IdentifikatorOsoby == oPermission.Key), oPermission.Value));
@@ -148,9 +148,9 @@ namespace MisaFen.Manager
 
 		public void UpdateDocument()
 		{
-			if (_zpracovavanyDockument == null )
+			if (_zpracovavanyDokument == null )
 				throw new InvalidOperationException(@"Není nastaven žádný dokument.");
-			UpdateDocument(_zpracovavanyDockument);
+			UpdateDocument(_zpracovavanyDokument);
 		}
 
 
@@ -197,12 +197,12 @@ namespace MisaFen.Manager
 
 		public async Task DownloadDocument(string cilovaAdresa)
 		{
-			if (_zpracovavanyDockument == null)
+			if (_zpracovavanyDokument == null)
 				throw new InvalidOperationException(@"Není nastaven žádný dokument.");
 
-			AuthUser.OverOpravneni(_zpracovavanyDockument, Opravneni.ČTENÍ);
+			AuthUser.OverOpravneni(_zpracovavanyDokument, Opravneni.ČTENÍ);
 
-			await FilesWorking.DownloadFile(_zpracovavanyDockument.AktualniRevize.CestaKsouboru, cilovaAdresa);
+			await FilesWorking.DownloadFile(_zpracovavanyDokument.AktualniRevize.CestaKsouboru, cilovaAdresa);
 		}
 
 		/// <summary>
@@ -211,9 +211,9 @@ namespace MisaFen.Manager
 		/// </summary>
 		public void OznacJakoAktualniRevizi(Revize revize)
 		{
-			if (_zpracovavanyDockument == null)
+			if (_zpracovavanyDokument == null)
 				throw new InvalidOperationException(@"Není nastaven žádný dokument.");
-			foreach (var rev in _zpracovavanyDockument.ListRevisions)
+			foreach (var rev in _zpracovavanyDokument.ListRevisions)
 			{
 				rev.Aktualni = rev.Equals(revize);
 			}
@@ -240,15 +240,15 @@ namespace MisaFen.Manager
 		/// </summary>
 		public static Dictionary<string, string> GenerujCestyKsouborum(List<Document> soubory)
 		{
-			var doctionary = new Dictionary<string, string>();
+			var cesty = new Dictionary<string, string>();
 			foreach (var dokument in soubory)
 			{
 				foreach (var revize in dokument.ListRevisions)
 				{
-					doctionary.Add(revize.OriginalCesta, revize.CestaKsouboru);
+					cesty.Add(revize.OriginalCesta, revize.CestaKsouboru);
 				}
 			}
-			return doctionary;
+			return cesty;
 		}
 	}
 }

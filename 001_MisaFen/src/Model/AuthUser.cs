@@ -83,12 +83,12 @@ namespace MisaFen.Model
         /// Checks if Authenticated User has sufficient Permissions
         /// </summary>
         /// <param name="order">Object whose permission list is to be checked</param>
-        /// <param name="minimmalniOpravneni">Minimal necessary Permission</param>
-        public static bool OverOpravneni(Order order, Opravneni minimmalniOpravneni)
+        /// <param name="minimalniOpravneni">Minimal necessary Permission</param>
+        public static bool OverOpravneni(Order order, Opravneni minimalniOpravneni)
         {
             // Returns true or throws, never false; OverOpravneniBool gives a refusal as a plain
             // result.
-            int minPravo = (int)minimmalniOpravneni;
+            int minPravo = (int)minimalniOpravneni;
 
             // A user with no entry in Permissions fails unless Administrator, because && stops
             // before the lookup. Example: the entry casts to 2 and the minimum to 3, so 2 >= 3 is
@@ -104,11 +104,11 @@ namespace MisaFen.Model
         /// Checks if Authenticated User has sufficient Permissions
         /// </summary>
         /// <param name="order">Object whose permission list is to be checked</param>
-        /// <param name="minimmalniOpravneni">Minimal necessary Permission</param>
-        public static bool OverOpravneniBool(Order order, Opravneni minimmalniOpravneni)
+        /// <param name="minimalniOpravneni">Minimal necessary Permission</param>
+        public static bool OverOpravneniBool(Order order, Opravneni minimalniOpravneni)
         {
             // Same test as the throwing Order overload, but a refusal returns false.
-            int minPravo = (int)minimmalniOpravneni;
+            int minPravo = (int)minimalniOpravneni;
 
             if ((order.Permissions.ContainsKey(Uzivatel.IdentifikatorOsoby) && (int)order.Permissions[Uzivatel.IdentifikatorOsoby] >= minPravo)
                 || Uzivatel.RoleOsoby == Role.Administrator)
@@ -121,10 +121,10 @@ namespace MisaFen.Model
         /// Checks if Authenticated User has sufficient Permissions
         /// </summary>
         /// <param name="dokument">Object whose permission list is to be checked</param>
-        /// <param name="minimmalniOpravneni">Minimal necessary Permission</param>
-        public static bool OverOpravneni(Document dokument, Opravneni minimmalniOpravneni)
+        /// <param name="minimalniOpravneni">Minimal necessary Permission</param>
+        public static bool OverOpravneni(Document dokument, Opravneni minimalniOpravneni)
         {
-            int minPravo = (int)minimmalniOpravneni;
+            int minPravo = (int)minimalniOpravneni;
 
             // Same rule on the document's permission map: an entry at or above the minimum, or the
             // Administrator role, passes; otherwise it throws.

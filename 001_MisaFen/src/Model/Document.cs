@@ -12,7 +12,6 @@ namespace MisaFen.Model
 {
     public class Document : BaseModel
     {
-        private Revize _aktualniRevize;
         private string _interniCasPosledniModifikace;
         private CollectionViewSource _revizeCollectionView;
 

@@ -52,8 +52,8 @@ namespace MisaFen.ViewModel
 
 		        foreach (var soubor in TepmFileCollection)
 		        {
-			        var context = await docFactory.CreateDocument(soubor);
-			        var docManager = new DocumentManager(context);
+			        var dokument = await docFactory.CreateDocument(soubor);
+			        var docManager = new DocumentManager(dokument);
 
 			        // Each new document receives a copy of every permission entry the order holds.
 			        foreach (var permission in Zakazka.Permissions)
@@ -61,7 +61,7 @@ namespace MisaFen.ViewModel
 				        docManager.PridejAktualizujOpravneni(permission.Key,permission.Value);
 			        }
 
-			        noveSoubory.Add(context);
+			        noveSoubory.Add(dokument);
 		        }
 
 		        // Log entries are written only in the success callback, one per uploaded file. The

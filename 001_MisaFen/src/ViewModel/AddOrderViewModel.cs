@@ -146,7 +146,7 @@ namespace MisaFen.ViewModel
         {
             // Everything below runs on a thread-pool thread when OrderProgresViewModel invokes
             // this callback.
-            Task.Run((() =>
+            Task.Run(() =>
             {
                 // NAdstaveni defaultnich hodnot, aby byl formular pouzitelny pro dalsi zakazky.
                 Init();
@@ -199,7 +199,7 @@ namespace MisaFen.ViewModel
                 // Subscribers to PridanaNovaZakazka hear of the order only after all notifications
                 // are done.
                 MessengerInstance.NotifyColleagues(MessengerEventName.PridanaNovaZakazka, order);
-            }));
+            });
         }
 
         private void VybratSoubory(object o1)

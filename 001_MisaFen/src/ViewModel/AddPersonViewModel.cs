@@ -53,8 +53,7 @@ namespace MisaFen.ViewModel
 				if (!string.IsNullOrWhiteSpace(passwordControl?.Password))
 				{
 					// hashovací algoritmus
-					var hashed = Encryption.CreateHashPassword(passwordControl.Password);
-					Person.Heslo = hashed;
+					Person.Heslo = Encryption.CreateHashPassword(passwordControl.Password);
 				}
 			}
             
@@ -63,10 +62,8 @@ namespace MisaFen.ViewModel
 			// whether the form is accepted.
 			if(!_edit && !string.IsNullOrWhiteSpace(passwordControl.Password))
             {
-				Person.Heslo = passwordControl?.Password;
 				// hashovací algoritmus
-				var hashed = Encryption.CreateHashPassword(passwordControl.Password);
-				Person.Heslo = hashed;
+				Person.Heslo = Encryption.CreateHashPassword(passwordControl.Password);
 			}
 			
 			// Validation runs after hashing, so Heslo already holds the hash when it is checked.

@@ -21,17 +21,15 @@ namespace MisaFen.ViewModel
 {
     public class LoginViewModel : BaseViewModel
     {
-        private bool _error;
-        private string _hlaska;
         private bool _isWorking;
-        private readonly MainWindowViewModel mainViewModel;
+        private readonly MainWindowViewModel _mainWindowViewModel;
 
-        public LoginViewModel(BaseViewModel mainModel)
+        public LoginViewModel(BaseViewModel mainWindowViewModel)
         {
             // The cast requires a MainWindowViewModel, and any other BaseViewModel throws
             // InvalidCastException here. The reference is kept so a successful login can replace
             // its ViewModel.
-            mainViewModel = (MainWindowViewModel)mainModel;
+            _mainWindowViewModel = (MainWindowViewModel)mainWindowViewModel;
             LoginCommand = new DelegateCommand(Prihlaseni);
             // Settings must be loaded before the three assignments below read
             // LocalSettings.Setting.
@@ -103,7 +101,7 @@ namespace MisaFen.ViewModel
                             //nastaví globální
                             GlobalSettings.NactiNastaveni();
                             //vybere novou stránku
-                            mainViewModel.ViewModel = new MainViewModel();
+                            _mainWindowViewModel.ViewModel = new MainViewModel();
                            
                         }
                         catch (Exception ex)

@@ -36,7 +36,7 @@ namespace MisaFen.ViewModel
         /// Cache of secondary-pane view models keyed by runtime type, holding at most one instance
         /// per type.
         /// </summary>
-        private readonly Dictionary<Type, BaseViewModel> _modelViews =
+        private readonly Dictionary<Type, BaseViewModel> _viewModels =
             new Dictionary<Type, BaseViewModel>();
 
         public MainViewModel()
@@ -245,21 +245,21 @@ namespace MisaFen.ViewModel
             // Reuses the cached instance of the same type unless refresh is requested. For
             // example, NavigateSecondary(new X(), false) shows the X kept from the first visit,
             // while refresh true shows the new X and overwrites the cache entry.
-            if (nextPage != null && _modelViews.ContainsKey(nextPage.GetType()) && !refresh)
+            if (nextPage != null && _viewModels.ContainsKey(nextPage.GetType()) && !refresh)
             {
-                SecondaryBaseViewModel = _modelViews[nextPage.GetType()];
+                SecondaryBaseViewModel = _viewModels[nextPage.GetType()];
             }
             else
             {
                 // A null page clears the pane without touching the cache.
                 SecondaryBaseViewModel = nextPage;
-                if (nextPage != null && _modelViews.ContainsKey(nextPage.GetType()))
+                if (nextPage != null && _viewModels.ContainsKey(nextPage.GetType()))
                 {
-                    _modelViews[nextPage.GetType()] = nextPage;
+                    _viewModels[nextPage.GetType()] = nextPage;
                 }
                 else if (nextPage != null)
                 {
-                    _modelViews.Add(nextPage.GetType(), nextPage);
+                    _viewModels.Add(nextPage.GetType(), nextPage);
                 }
             }
 

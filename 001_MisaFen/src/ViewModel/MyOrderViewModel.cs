@@ -148,7 +148,7 @@ namespace MisaFen.ViewModel
             if (DateTimeDo == null && DateTimeOd == null)
             {
                 //pokud je textové pole prázdé a data nevyplněna zobrazí všechny zakázky
-                if (string.IsNullOrWhiteSpace((string)o1))
+                if (string.IsNullOrWhiteSpace(text))
                 {
                     NactiZakazky();
                 }

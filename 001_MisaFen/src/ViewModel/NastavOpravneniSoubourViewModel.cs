@@ -154,7 +154,7 @@ namespace MisaFen.ViewModel
                 }
                 catch (Exception ex)
                 {
-                    Dialogs.ShowErrorDialog($"{"Chyba při nastavování oprávnění."}\n{ex.Message}");
+                    Dialogs.ShowErrorDialog("Chyba při nastavování oprávnění.\n" + ex.Message);
                 }
                 finally
                 {
@@ -198,7 +198,7 @@ namespace MisaFen.ViewModel
             }
             catch (Exception ex)
             {
-                Dialogs.ShowErrorDialog($"{"Chyba při získávání seznamu osob."}\n{ex.Message}");
+                Dialogs.ShowErrorDialog("Chyba při získávání seznamu osob.\n" + ex.Message);
             }
         }
     }

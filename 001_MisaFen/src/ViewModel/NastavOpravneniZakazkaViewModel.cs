@@ -85,9 +85,9 @@ namespace MisaFen.ViewModel
             {
                 // Nothing checks whether the person is already listed, so picking the same person
                 // twice gives two entries, and Ulozit writes both in list order.
-                var presons = new PersonItemsControl(SelectedPerson) {Opravneni = SelectedOpravneni.Value};
-                OsobySopravnenim.Add(presons);
-                novePridaneOsoby.Add(presons);
+                var controlItem = new PersonItemsControl(SelectedPerson) {Opravneni = SelectedOpravneni.Value};
+                OsobySopravnenim.Add(controlItem);
+                novePridaneOsoby.Add(controlItem);
             }
             else
                 Dialogs.ShowErrorDialog("Vyberte osobu a její oprávnění.");
@@ -123,13 +123,13 @@ namespace MisaFen.ViewModel
                     var zakazkaManager = new ZakazkaManager(Zakazka);
                     // Every listed entry, old or new, is written with the flag false, but only
                     // entries whose IsSelected is true get a "changed" log line.
-                    foreach (PersonItemsControl vytovreneOsobyControl in OsobySopravnenim)
+                    foreach (PersonItemsControl control in OsobySopravnenim)
                     {
-                        zakazkaManager.PridejAktualizujOpravneni(vytovreneOsobyControl.Person,
-                            vytovreneOsobyControl.Opravneni, false);
-                        if (vytovreneOsobyControl.IsSelected)
+                        zakazkaManager.PridejAktualizujOpravneni(control.Person,
+                            control.Opravneni, false);
+                        if (control.IsSelected)
                             LogManager.ZapisLog(Zakazka,
-                                $"Uživatel {AuthUser.Uzivatel.CeleJmeno} změnil opravnění spolupracovníka {vytovreneOsobyControl.Person.CeleJmeno} na {vytovreneOsobyControl.Opravneni}");
+                                $"Uživatel {AuthUser.Uzivatel.CeleJmeno} změnil opravnění spolupracovníka {control.Person.CeleJmeno} na {control.Opravneni}");
                     }
 
                     // The order is saved once, after all rights are set. If anything above throws,
@@ -140,10 +140,10 @@ namespace MisaFen.ViewModel
                     foreach (PersonItemsControl nova in novePridaneOsoby)
                     {
                         ZpravaManager.UlozNovouZpravu(AuthUser.System, nova.Person,
-                            $"{$"Uživatel {AuthUser.Uzivatel.CeleJmeno} vás přidal jako spolupracovníka k zakázce {Zakazka.NazevZakazky} zpracovávanou pro {Zakazka.Zadavatel.NazevZadatele}"}",
+                            $"Uživatel {AuthUser.Uzivatel.CeleJmeno} vás přidal jako spolupracovníka k zakázce {Zakazka.NazevZakazky} zpracovávanou pro {Zakazka.Zadavatel.NazevZadatele}",
                             "Stali jste se spolupracovníkem na zakázce");
                         EmailSender.SendEmail(nova.Person, "Stali jste se spolupracovníkem na zakázce",
-                            $"{$"Uživatel {AuthUser.Uzivatel.CeleJmeno} vás přidal jako spolupracovníka k zakázce {Zakazka.NazevZakazky} zpracovávanou pro {Zakazka.Zadavatel.NazevZadatele}"}");
+                            $"Uživatel {AuthUser.Uzivatel.CeleJmeno} vás přidal jako spolupracovníka k zakázce {Zakazka.NazevZakazky} zpracovávanou pro {Zakazka.Zadavatel.NazevZadatele}");
                         LogManager.ZapisLog(Zakazka,
                             $"Uživatel {AuthUser.Uzivatel.CeleJmeno} přidal k zakázce nového spolupracovníka {nova.Person.CeleJmeno} s oprvněním {nova.Opravneni}");
                     }

@@ -59,12 +59,12 @@ namespace MisaFen.ViewModel
             {
                 //parametry, které se mohou zadat v okně navigace
                 var atributy = (object[]) obj;
-                var fptPass = (PasswordBox) atributy[0];
+                var ftpPass = (PasswordBox) atributy[0];
                 var passBoxEmail = (PasswordBox) atributy[1];
 
                 //pokud je zadáno heslo do ftp, zašifruje se klíčem uloženým mimo databázi dat, je to bezpečnější
-                if (fptPass.SecurePassword.Length > 0)
-                    GlobalSettings.Setting.HesloFTP = Encryption.AesEncryptString(fptPass.Password,
+                if (ftpPass.SecurePassword.Length > 0)
+                    GlobalSettings.Setting.HesloFTP = Encryption.AesEncryptString(ftpPass.Password,
                         ConfigurationManager.AppSettings["passDBGlobal"], ConfigurationManager.AppSettings["passDBLocal"]);
 
                 //pokud je zadáno heslo do emailu, zašifruje se klíčem uloženým mimo databázi dat, je to bezpečnější

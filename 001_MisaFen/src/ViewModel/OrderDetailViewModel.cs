@@ -31,8 +31,8 @@ namespace MisaFen.ViewModel
     internal class OrderDetailViewModel : BaseViewModel
     {
         /// <summary>
-        /// Extensions for which a preview is offered. List.Contains compares them with the default
-        /// case-sensitive string equality, so a revision whose type is ".PDF" is refused.
+        /// Extensions for which a preview is offered, in lower case; ZobrazNahled lower-cases the
+        /// revision's type before the lookup.
         /// </summary>
         private static readonly List<string> PovoleneSouboryList = new List<string>
         {
@@ -277,7 +277,7 @@ namespace MisaFen.ViewModel
                 // The temp file gets a fresh GUID name plus the revision's extension, so each
                 // preview downloads to its own new file.
                 var cestaKsouboru =
-                    $"{Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid().ToString()}{SelecteDocument.AktualniRevize.TypeDocument}")}";
+                    Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}{SelecteDocument.AktualniRevize.TypeDocument}");
                 var dokumentmanager = new DocumentManager(SelecteDocument);
                 await dokumentmanager.DownloadDocument(cestaKsouboru);
                 var nahledWindow = new NahledWindow(cestaKsouboru);                
@@ -376,11 +376,11 @@ namespace MisaFen.ViewModel
                 var personList = new List<PersonItemsControl>();
                 foreach (var person in manager.NactiOpravneneOsobyOpravneni())
                 {
-                    var officerProperty = new PersonItemsControl(person.Key);
+                    var personItem = new PersonItemsControl(person.Key);
                     // Each entry is marked IsSelected before it is shown.
-                    officerProperty.IsSelected = true;
-                    officerProperty.Opravneni = person.Value;
-                    personList.Add(officerProperty);
+                    personItem.IsSelected = true;
+                    personItem.Opravneni = person.Value;
+                    personList.Add(personItem);
                 }
 
                 // A new list is assigned instead of filling the old one because List raises no

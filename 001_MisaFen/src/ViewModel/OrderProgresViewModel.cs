@@ -31,8 +31,7 @@ namespace MisaFen.ViewModel
         private double _nahranoProcent;
         private string _nazevSouboru;
         private readonly List<Document> _soubory;
-        private bool _update;
-        private readonly Order zakazka;
+        private readonly Order _zakazka;
 
         public OrderProgresViewModel(List<Document> soubory, Order zakazka, Action<Order> notifikaceOk = null,
             Action<Order> notifikaceError = null)
@@ -40,7 +39,7 @@ namespace MisaFen.ViewModel
             _notifikaceError = notifikaceError;
             _notifikaceOk = notifikaceOk;
             _soubory = soubory;
-            this.zakazka = zakazka;
+            _zakazka = zakazka;
             ZavritCommand = new DelegateCommand(o => { Zavrit(); });
             MinimalizovatCommand = new DelegateCommand(o => { Minimalizovat(); });
             MaximalizovatCommand = new DelegateCommand(o => { Maximalizovat(); });
@@ -137,10 +136,10 @@ namespace MisaFen.ViewModel
         /// </summary>
         public async void ZpracujZakazku()
         {
-            var zmanager = new ZakazkaManager(zakazka);
+            var zakazkaManager = new ZakazkaManager(_zakazka);
             try
             {
-                await zmanager.UlozZakazku(d => NahranoProcent = d, s =>
+                await zakazkaManager.UlozZakazku(d => NahranoProcent = d, s =>
                 {
                     NazevSouboru = s;
                     // The check runs on the calling thread, but the removal is dispatched to the
@@ -150,7 +149,7 @@ namespace MisaFen.ViewModel
                 }, _soubory);
 
                 OnPropertyChanged(nameof(IsDone));
-                _notifikaceOk?.Invoke(zakazka);
+                _notifikaceOk?.Invoke(_zakazka);
             }
             catch (Exception e)
             {
@@ -158,14 +157,14 @@ namespace MisaFen.ViewModel
                 {
                     // A failing rollback is swallowed, so the original error is still flagged,
                     // passed to the callback and shown.
-                    await zmanager.RollBackUlozeni(_soubory);
+                    await zakazkaManager.RollBackUlozeni(_soubory);
                 }
                 catch (Exception)
                 {
                 }
 
                 Error = true;
-                _notifikaceError?.Invoke(zakazka);
+                _notifikaceError?.Invoke(_zakazka);
                 Zavrit();
                 Dialogs.ShowErrorDialog("Chyba při zpracování zakázky. \n " + e.Message);
             }
@@ -175,9 +174,9 @@ namespace MisaFen.ViewModel
         {
             SouboryList = new ObservableCollection<string>();
             // Only the keys of the generated path map are listed, in reversed order.
-            foreach (var stringove in Enumerable.Reverse(DocumentManager.GenerujCestyKsouborum(_soubory)))
+            foreach (var cesta in Enumerable.Reverse(DocumentManager.GenerujCestyKsouborum(_soubory)))
             {
-                SouboryList.Add(stringove.Key);
+                SouboryList.Add(cesta.Key);
             }
         }
     }

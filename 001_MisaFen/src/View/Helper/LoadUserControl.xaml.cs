@@ -16,8 +16,8 @@ namespace MisaFen.View.Helper {
         }
 
         public bool IsWorking {
-            get { return (bool)GetValue(IsWorkingInputProperty); }
-            set { SetValue(IsWorkingInputProperty, value); }
+            get { return (bool)GetValue(IsWorkingProperty); }
+            set { SetValue(IsWorkingProperty, value); }
         }
 
 
@@ -26,11 +26,11 @@ namespace MisaFen.View.Helper {
         /// work. The callback runs only on a change, so the control keeps its initial visibility
         /// until IsWorking first becomes true.
         /// </summary>
-        public static readonly DependencyProperty IsWorkingInputProperty =
-    DependencyProperty.Register("IsWorking", typeof(bool), typeof(LoadUserControl), new FrameworkPropertyMetadata(new PropertyChangedCallback(IsInputPropertyChanged)));
+        public static readonly DependencyProperty IsWorkingProperty =
+    DependencyProperty.Register("IsWorking", typeof(bool), typeof(LoadUserControl), new FrameworkPropertyMetadata(new PropertyChangedCallback(IsWorkingPropertyChanged)));
 
 
-        private static void IsInputPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
+        private static void IsWorkingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
             LoadUserControl _this = (LoadUserControl)d;
             bool newValue = (bool)e.NewValue;
             // Collapsed, unlike Hidden, also frees the layout space the control used.
