@@ -32,7 +32,7 @@ namespace MisaFen.Tests
         public void Dispose() => File.Delete(_soubor);
 
         [Fact]
-        public void L1_SessionWorksOnPasswordProtectedFile()
+        public void SessionWorksOnPasswordProtectedFile()
         {
             var db = DbContext.Session;
             var autor = new Autor { Jmeno = "Čapek" };

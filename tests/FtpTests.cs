@@ -17,7 +17,7 @@ namespace MisaFen.Tests
         public FtpTests() => SpustFtp();
 
         [Fact]
-        public async Task J5_NewOrderWizardUploadsSavesAndNotifies()
+        public async Task NewOrderWizardUploadsSavesAndNotifies()
         {
             SpustSmtp();
             var hotovo = new TaskCompletionSource<Order>();
@@ -59,7 +59,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J5_FailedUploadIsRolledBack()
+        public async Task FailedUploadIsRolledBack()
         {
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ_PRÁVA);
             var tovarna = new DocumentFactory(zakazka.DokumentRootSlozka);
@@ -78,7 +78,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J9_DownloadDocumentToChosenFolder()
+        public async Task DownloadDocumentToChosenFolder()
         {
             var zakazka = NovaZakazka("Most", Uzivatel, Opravneni.ČTENÍ);
             var dokument = await NovyDokument(zakazka, "vykres.pdf", Uzivatel, Opravneni.ČTENÍ);
@@ -94,7 +94,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J11_DeleteDocumentFromOrderDetail()
+        public async Task DeleteDocumentFromOrderDetail()
         {
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ_PRÁVA);
             var zustava = await NovyDokument(zakazka, "zustava.txt", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ);
@@ -113,7 +113,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J11_DeleteWithFtpStoppedShowsErrorAndKeepsDocument()
+        public async Task DeleteWithFtpStoppedShowsErrorAndKeepsDocument()
         {
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ_PRÁVA);
             var dokument = await NovyDokument(zakazka, "smazat.txt", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ);
@@ -128,7 +128,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J12_AddDocumentsToOrder()
+        public async Task AddDocumentsToOrder()
         {
             var zakazka = NovaZakazka("Most", Uzivatel, Opravneni.ČTENÍ_ZÁPIS);
             AuthUser.Login("novak", Heslo);
@@ -144,7 +144,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J14_AddRevisionUploadsAndMakesItCurrent()
+        public async Task AddRevisionUploadsAndMakesItCurrent()
         {
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS);
             var dokument = await NovyDokument(zakazka, "plan.txt", Admin, Opravneni.ČTENÍ_ZÁPIS);
@@ -160,7 +160,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J14_FailedRevisionUploadShowsErrorAndKeepsRevisions()
+        public async Task FailedRevisionUploadShowsErrorAndKeepsRevisions()
         {
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS);
             var dokument = await NovyDokument(zakazka, "plan.txt", Admin, Opravneni.ČTENÍ_ZÁPIS);

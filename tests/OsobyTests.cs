@@ -11,7 +11,7 @@ namespace MisaFen.Tests
     public class OsobyTests : Prostredi
     {
         [Fact]
-        public void J17_PersonsListDeletesPerson()
+        public void PersonsListDeletesPerson()
         {
             var osoby = new PersonViewModel();
             Assert.Equal(3, osoby.PersonCollection.Count);
@@ -35,7 +35,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public void J18_AddAndEditPersonWithHashedPassword()
+        public void AddAndEditPersonWithHashedPassword()
         {
             var pridani = Formular();
 
@@ -64,7 +64,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public void J19_GlobalSettingsStoreEncryptedPasswords()
+        public void GlobalSettingsStoreEncryptedPasswords()
         {
             GlobalSettings.Setting.EmailHeslo = Zasifruj("emailheslo");
             GlobalSettings.UlozNastaveni();
@@ -81,7 +81,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public void J20_ProgressPaneShowsMinimisesMaximisesAndCloses()
+        public void ProgressPaneShowsMinimisesMaximisesAndCloses()
         {
             var hlavni = new MainViewModel();
             hlavni.NavigateDocumentCommand.Execute(null);

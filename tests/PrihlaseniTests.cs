@@ -9,7 +9,7 @@ namespace MisaFen.Tests
     public class PrihlaseniTests : Prostredi
     {
         [Fact]
-        public void J1_LoginOpensMainPageAndStoresLocalSettings()
+        public void LoginOpensMainPageAndStoresLocalSettings()
         {
             AuthUser.LogOut();
             var okno = new MainWindowViewModel();
@@ -30,7 +30,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public void J2_LogOutReturnsToFreshLoginPage()
+        public void LogOutReturnsToFreshLoginPage()
         {
             var okno = new MainWindowViewModel();
             var hlavni = new MainViewModel();

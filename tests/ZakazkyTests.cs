@@ -25,7 +25,7 @@ namespace MisaFen.Tests
         private static string[] Nazvy(System.Collections.Generic.IEnumerable<Order> zakazky) => zakazky.Select(z => z.NazevZakazky).OrderBy(n => n).ToArray();
 
         [Fact]
-        public void J3_DashboardCountsReadableOrdersAndShowsMessages()
+        public void DashboardCountsReadableOrdersAndShowsMessages()
         {
             UlozenaZakazka("Dnes", Uzivatel, DateTime.Today);
             UlozenaZakazka("Později", Uzivatel, DateTime.Today.AddDays(40));
@@ -45,7 +45,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public void J4_MessageDetailMarksMessageRead()
+        public void MessageDetailMarksMessageRead()
         {
             ZpravaManager.UlozNovouZpravu(Admin, Uzivatel, "text", "Ahoj");
             AuthUser.Login("novak", Heslo);
@@ -56,7 +56,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public void J6_MyOrdersListSearchFilterAndClear()
+        public void MyOrdersListSearchFilterAndClear()
         {
             UlozenaZakazka("Most přes řeku", Uzivatel, DateTime.Today.AddDays(5));
             UlozenaZakazka("Lávka", Uzivatel, DateTime.Today.AddDays(20).AddHours(15));
@@ -98,7 +98,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public void J7_EditOrderCancelLeavesOriginalAndConfirmSaves()
+        public void EditOrderCancelLeavesOriginalAndConfirmSaves()
         {
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS);
             var editace = new EditOrderViewModel(zakazka);
@@ -117,7 +117,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J8_OrderDetailShowsVisibleDocumentsPeopleAndLog()
+        public async Task OrderDetailShowsVisibleDocumentsPeopleAndLog()
         {
             var zakazka = NovaZakazka("Most", Uzivatel, Opravneni.ČTENÍ);
             await NovyDokument(zakazka, "a.txt", Uzivatel, Opravneni.ČTENÍ);
@@ -150,7 +150,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public void J10_PreviewRefusesLargeFilesAndUnknownTypes()
+        public void PreviewRefusesLargeFilesAndUnknownTypes()
         {
             var detail = new OrderDetailViewModel(NovaZakazka("Most", Admin, Opravneni.ČTENÍ));
             var fronta = (SnackbarMessageQueue)BaseViewModel.MessageQueue;
@@ -176,7 +176,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J13_SetCurrentRevision()
+        public async Task SetCurrentRevision()
         {
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS);
             var dokument = await NovyDokument(zakazka, "plan.txt", Admin, Opravneni.ČTENÍ_ZÁPIS);
@@ -206,7 +206,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J15_DocumentPermissionsDialogSavesNewColleague()
+        public async Task DocumentPermissionsDialogSavesNewColleague()
         {
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ_PRÁVA);
             var dokument = await NovyDokument(zakazka, "a.txt", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ_PRÁVA);
@@ -222,7 +222,7 @@ namespace MisaFen.Tests
         }
 
         [Fact]
-        public async Task J16_OrderPermissionsDialogCopiesRightsAndNotifies()
+        public async Task OrderPermissionsDialogCopiesRightsAndNotifies()
         {
             SpustSmtp();
             var zakazka = NovaZakazka("Most", Admin, Opravneni.ČTENÍ_ZÁPIS_MAZÁNÍ_PRÁVA);
