@@ -31,10 +31,10 @@ namespace MisaFen.View.Helper {
 
 
         private static void IsWorkingPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
-            LoadUserControl _this = (LoadUserControl)d;
+            LoadUserControl control = (LoadUserControl)d;
             bool newValue = (bool)e.NewValue;
             // Collapsed, unlike Hidden, also frees the layout space the control used.
-            _this.Visibility = newValue ? Visibility.Visible : Visibility.Collapsed;
+            control.Visibility = newValue ? Visibility.Visible : Visibility.Collapsed;
         }
     }
 }
